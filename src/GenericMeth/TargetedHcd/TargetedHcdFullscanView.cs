@@ -10,7 +10,7 @@ using Brimerel.MethodEditor.Link.PropertyGrids;
 namespace Brimerel.MethodEditor.HighRise.TargetedHcd
 {
 	[CategorySort("General;General;MS²")]
-	internal class TargetedHcdFullscanView : PrometheusActionView
+	internal partial class TargetedHcdFullscanView : PrometheusActionView
 	{
 		private const string TM = "General";
 		private const string GEN = "General";
@@ -262,7 +262,7 @@ namespace Brimerel.MethodEditor.HighRise.TargetedHcd
 		[RefreshProperties(RefreshProperties.Repaint)]
 		[DefaultValueFor(typeof(decimal), "DefaultValueHcd", Indirect=true)]
 		[Editor(typeof(CollisionEnergyEditor), typeof(System.Drawing.Design.UITypeEditor))]
-		[Editor(typeof(CollisionEnergyConverter), typeof(System.ComponentModel.TypeConverter))]
+		[Editor(typeof(Editors.CollisionEnergyConverter), typeof(System.ComponentModel.TypeConverter))]
 		public CollisionEnergies HcdEnergyMsMs
 		{
 			get { return m_parent.HcdEnergies; }

@@ -342,7 +342,7 @@ namespace Brimerel.MethodEditor.HighRise.QuanQual
         [RefreshProperties(RefreshProperties.Repaint)]
         [Link.PropertyGrids.DefaultValueFor(typeof(decimal), "DefaultValueHcd", Indirect = true)]
         [Editor(typeof(CollisionEnergyEditor), typeof(UITypeEditor))]
-        [Editor(typeof(CollisionEnergyConverter), typeof(TypeConverter))]
+        [Editor(typeof(Editors.CollisionEnergyConverter), typeof(TypeConverter))]
         public Generic.CollisionEnergies HcdEnergyMsMs
         {
             set { m_parent.HcdEnergies = value; }

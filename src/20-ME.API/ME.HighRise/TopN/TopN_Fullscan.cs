@@ -55,7 +55,7 @@ namespace Brimerel.MethodEditor.HighRise.TopN
 		/// <summary> Initializes a new instance of the <see cref="TopN_Fullscan"/> class. </summary>
 		/// <param name="toolbox"> An Instance of a toolbox, which is the interface to the host application. </param>
 		/// <param name="instrumentValues"> An Instance of an <see cref="InstrumentValues"/> derived class. </param>
-		internal TopN_Fullscan(IToolbox toolbox, InstrumentValues instrumentValues) : base(toolbox, instrumentValues)
+		internal TopN_Fullscan(IToolbox toolbox, InstrumentValues instrumentValues) : base(toolbox, instrumentValues, null)
 		{
 			Relevant = PrometheusElements.Header | PrometheusElements.MassRange | PrometheusElements.Scans;
 			m_view = new TopN_FullscanView(this);
