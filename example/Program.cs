@@ -19,6 +19,7 @@ internal static class Program
 	private static HostToolbox s_toolbox;
 	private static List<INodeInfo> s_tools;
 	private static PrometheusAction s_current;
+	private static bool s_failed;
 
 	private static int Main(string[] args)
 	{
@@ -43,9 +44,10 @@ internal static class Program
 			catch (Exception e)
 			{
 				Console.WriteLine("error: " + e.Message);
+				s_failed = true;
 			}
 		}
-		return 0;
+		return s_failed ? 1 : 0;
 	}
 
 	private static void Run(string command, string rest)
