@@ -34,6 +34,12 @@ namespace HighRise.Tests
 
 		public PrometheusAction Add(string name) { return Toolbox.Drop(Template(name)); }
 
+		/// <summary>A new node made from the hidden tool of this XML name.</summary>
+		public PrometheusAction Hidden(string xmlName)
+		{
+			return Tools.Where(t => t.Hidden).Select(t => (PrometheusAction)t.Node).First(n => n.SerializationName == xmlName).CreateCopy();
+		}
+
 		public static GridProperty Property(object view, string name) { return PropertyGrid.Find(view, name); }
 
 		public static string Text(PrometheusAction node, string name) { return Property(node.PropertyContent, name).Text; }

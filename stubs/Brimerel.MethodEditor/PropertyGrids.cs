@@ -158,7 +158,7 @@ namespace Brimerel.MethodEditor.Link.PropertyGrids
 				copy.Start = name.Start; copy.End = name.End;
 				return copy;
 			}
-			var match = Regex.Match(text, @"^(\S+?)\s*(?:-|–|to)\s*(\S+?)(?:\s*(\S+))?$");
+			var match = Regex.Match(text, @"^([-+]?[\d.]+|[^\d\s]+?)\s*(?:-|–|to)\s*([-+]?[\d.]+|[^\d\s]+?)\s*([^\d\s]\S*)?$");
 			if (!match.Success) throw new FormatException("expected start-end");
 			copy.Start = ToValue(match.Groups[1].Value, match.Groups[3].Value);
 			copy.End = ToValue(match.Groups[2].Value, match.Groups[3].Value);
@@ -171,7 +171,7 @@ namespace Brimerel.MethodEditor.Link.PropertyGrids
 		{
 			var replacement = m_replacements.FirstOrDefault(r => r.Text == number);
 			if (replacement != null) return replacement.Value;
-			var unit = m_units.FirstOrDefault(u => string.Equals(u.Name, unitName, StringComparison.OrdinalIgnoreCase));
+			var unit = unitName.Length == 0 ? m_units[0] : m_units.FirstOrDefault(u => string.Equals(u.Name, unitName, StringComparison.OrdinalIgnoreCase));
 			if (unit == null) throw new FormatException("unknown unit " + unitName);
 			return Math.Round(decimal.Parse(number, NumberStyles.Float, CultureInfo.InvariantCulture) * unit.Factor, m_fractions);
 		}
@@ -321,6 +321,7 @@ namespace Brimerel.MethodEditor.Link.PropertyGrids
 			var check = Get<NumericCheckAttribute>();
 			var selections = Selections.ToList();
 			decimal number;
+			var substituted = true;
 			var selection = selections.FirstOrDefault(s => string.Equals(s.ToText(Units[0].Name), text, StringComparison.OrdinalIgnoreCase));
 			if (selection != null) number = selection.Value;
 			else if (check != null && check.MinimumSubstitutes != null && check.MinimumSubstitutes.Split(';').Contains(text, StringComparer.OrdinalIgnoreCase))
@@ -329,13 +330,16 @@ namespace Brimerel.MethodEditor.Link.PropertyGrids
 				number = decimal.Parse(Pairs(check.Substitutes).First(p => p.Key == text).Value, CultureInfo.InvariantCulture);
 			else
 			{
+				substituted = false;
 				var match = Regex.Match(text, @"^([-+0-9.eE]+)\s*(\S*)$");
-				var unit = Units.FirstOrDefault(u => match.Success && string.Equals(u.Name, match.Groups[2].Value, StringComparison.OrdinalIgnoreCase));
+				var unit = match.Groups[2].Value.Length == 0 ? Units[0]
+					: Units.FirstOrDefault(u => string.Equals(u.Name, match.Groups[2].Value, StringComparison.OrdinalIgnoreCase));
+				if (!match.Success) unit = null;
 				if (unit == null) throw new FormatException("not a number: " + text);
 				number = decimal.Parse(match.Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture) * unit.Factor;
 				if (check != null) number = Math.Round(number, check.Fractions);
 			}
-			if (check != null && (number < Limit(check.Minimum) || number > Limit(check.Maximum)))
+			if (check != null && !substituted && (number < Limit(check.Minimum) || number > Limit(check.Maximum)))
 				throw new ArgumentOutOfRangeException(null, string.Format(CultureInfo.InvariantCulture, "outside {0} to {1}", Limit(check.Minimum), Limit(check.Maximum)));
 			if (check == null && selections.Count > 0 && !selections.Any(s => s.Value == number)) return null;
 			return Convert.ChangeType(number, type, CultureInfo.InvariantCulture);
