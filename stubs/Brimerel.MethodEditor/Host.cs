@@ -85,8 +85,7 @@ namespace Brimerel.MethodEditor.Host
 			var parent = node.Parent;
 			if (parent != null)
 			{
-				parent.Children.Remove(node);
-				parent.CompoundChildren.Remove(node);
+				if (!parent.Children.Remove(node)) parent.CompoundChildren.Remove(node);
 			}
 			node.Parent = null;
 			var disposable = node as IDisposable;

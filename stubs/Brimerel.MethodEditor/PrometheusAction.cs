@@ -491,14 +491,15 @@ namespace Brimerel.MethodEditor.Link.Toolbox.Serialization
 			var element = (parent.OwnerDocument ?? (XmlDocument)parent).CreateElement(value.Name);
 			element.SetAttribute("type", value.Type.FullName);
 			if (!string.IsNullOrEmpty(value.Unit)) element.SetAttribute("unit", value.Unit);
-			element.InnerText = Convert.ToString(value.Value, CultureInfo.InvariantCulture);
+			var text = Convert.ToString(value.Value, CultureInfo.InvariantCulture);
+			if (text.Length > 0) element.InnerText = text;
 			parent.AppendChild(element);
 		}
 
 		public static ISerializationObject Read(XmlElement element)
 		{
 			var type = Type.GetType(element.GetAttribute("type")) ?? typeof(string);
-			return new SerializationObject(element.LocalName, Convert.ChangeType(element.InnerText, type, CultureInfo.InvariantCulture), element.GetAttribute("unit"));
+			return new SerializationObject(element.LocalName, Convert.ChangeType(element.InnerText.Trim(), type, CultureInfo.InvariantCulture), element.GetAttribute("unit"));
 		}
 	}
 }
