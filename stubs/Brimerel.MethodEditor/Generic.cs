@@ -185,7 +185,8 @@ namespace Brimerel.MethodEditor.Generic
 
 		public string GetName(Type viewType, string property)
 		{
-			var name = Property(viewType, property).GetCustomAttributes<DisplayNameAttribute>(true).FirstOrDefault();
+			var info = Property(viewType, property);
+			var name = info != null ? info.GetCustomAttributes<DisplayNameAttribute>(true).FirstOrDefault() : null;
 			return name != null ? name.DisplayName : property;
 		}
 

@@ -22,6 +22,8 @@ namespace Brimerel.MethodEditor.Generic.Reporter
 		public virtual bool SupportsCfr21 { get { return false; } }
 		public bool IsCfr21Reporter { get { return this is Cfr21Reporter; } }
 		protected string Group { get { return m_groups.LastOrDefault(); } }
+		/// <summary>The node whose view is reporting.</summary>
+		protected PrometheusAction Node { get { return m_view.Node; } }
 
 		/// <summary>Lets the view report its values.</summary>
 		public void Report(PrometheusActionView view)
@@ -91,7 +93,7 @@ namespace Brimerel.MethodEditor.Generic.Reporter
 		protected override void Write(PrometheusAction node, GridProperty property, string now, string before)
 		{
 			if (now != before)
-				CfrList.Add(new Cfr21Entry(Cfr21Entry.CauseEdited, node.Get(DescriptionType.Path) + "." + Group + "." + property.DisplayName, now, before));
+				CfrList.Add(new Cfr21Entry(Cfr21Entry.CauseEdited, Node.Get(DescriptionType.Path) + "." + Group + "." + property.DisplayName, now, before));
 		}
 	}
 }
