@@ -44,6 +44,9 @@ namespace HighRise.Tests
 			Assert.Equal("Top10 in 3 scan ranges", topN.Get(DescriptionType.Description));
 			var categories = Brimerel.MethodEditor.Link.PropertyGrids.PropertyGrid.Read(topN.PropertyContent).Select(p => p.Category).Distinct();
 			Assert.Equal(new[] { "General", "Full MS", "dd-MS² / dd-SIM", "dd Settings" }, categories);
+			Assert.DoesNotContain("PickOtherIfIdle", Host.Shown(topN.PropertyContent));
+			Assert.Null(Host.Set(topN, "Tags", "on"));
+			Assert.Contains("PickOtherIfIdle", Host.Shown(topN.PropertyContent));
 			Assert.Null(Host.Set(topN, "HcdEnergyMsMs", "25;30;35"));
 			Assert.Equal(3, ((PrometheusAction)topN.Children[0]).HcdEnergies.Count);
 		}
