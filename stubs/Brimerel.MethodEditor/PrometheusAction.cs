@@ -155,6 +155,7 @@ namespace Brimerel.MethodEditor.Generic
 			MassRange = new ValueRange(0m, 0m);
 			IsolationRange = new ValueRange(0m, 0m);
 			LcHoldoff = new ValueRange(0m, 0m);
+			foreach (var range in Ranges()) range.Item3.Changed += (sender, e) => FireContentChanged();
 			SetDefaults();
 			CoreBounds = new Area();
 			Bounds = new Area();
