@@ -151,7 +151,7 @@ namespace Brimerel.MethodEditor.Generic
 		{
 			Toolbox = toolbox;
 			InstrumentValues = instrumentValues;
-			Runtime = new ValueRange(0m, 30m);
+			Runtime = new ValueRange(0m, 0m);
 			MassRange = new ValueRange(0m, 0m);
 			IsolationRange = new ValueRange(0m, 0m);
 			LcHoldoff = new ValueRange(0m, 0m);
@@ -305,28 +305,22 @@ namespace Brimerel.MethodEditor.Generic
 			}
 		}
 
-		private void CopyValuesTo(PrometheusAction target)
+		/// <summary>Copies all values, or only those this node's Relevant names, to another node.</summary>
+		private void CopyValuesTo(PrometheusAction target, bool all)
 		{
-			foreach (var pair in m_values) target.m_values[pair.Key] = pair.Value;
-			target.Runtime.Set(Runtime);
-			target.MassRange.Set(MassRange);
-			target.IsolationRange.Set(IsolationRange);
-			target.LcHoldoff.Set(LcHoldoff);
+			foreach (var value in g_values.Where(v => all || (v.Item2 & Relevant) != 0)) target.m_values[value.Item1] = m_values[value.Item1];
+			var targetRanges = target.Ranges().ToList();
+			foreach (var range in Ranges().Where(r => all || (r.Item2 & Relevant) != 0))
+				targetRanges.First(r => r.Item1 == range.Item1).Item3.Set(range.Item3);
 		}
 
-		/// <summary>Copies the values this node's Relevant names to another node.</summary>
-		protected void CopyRelevantData(PrometheusAction target)
-		{
-			foreach (var value in g_values.Where(v => (v.Item2 & Relevant) != 0)) target.m_values[value.Item1] = m_values[value.Item1];
-			foreach (var range in Ranges().Where(r => (r.Item2 & Relevant) != 0))
-				target.Ranges().First(r => r.Item1 == range.Item1).Item3.Set(range.Item3);
-		}
+		protected void CopyRelevantData(PrometheusAction target) { CopyValuesTo(target, false); }
 
 		/// <summary>A new node of this kind with this node's values (without links).</summary>
 		public PrometheusAction CreateCopy()
 		{
 			var copy = CreateNewInstance();
-			CopyValuesTo(copy);
+			CopyValuesTo(copy, true);
 			return copy;
 		}
 

@@ -266,24 +266,22 @@ namespace Brimerel.MethodEditor.Link.PropertyGrids
 		/// <summary>A value of this property as the grid would show it.</summary>
 		public string Format(object value)
 		{
-			{
-				var converter = Converter;
-				if (converter != null) return converter.ConvertToString(new Context(Owner), CultureInfo.InvariantCulture, value);
-				if (value == null || value is IUiRange || value is Enum || value is bool || value is string) return Convert.ToString(value, CultureInfo.InvariantCulture);
-				var number = Convert.ToDecimal(value, CultureInfo.InvariantCulture);
-				var unit = Units[0].Name;
-				var selection = Selections.FirstOrDefault(s => s.Value == number);
-				if (selection != null) return selection.ToText(unit);
-				var check = Get<NumericCheckAttribute>();
-				if (check == null) return number.ToString(CultureInfo.InvariantCulture);
-				if (!string.IsNullOrEmpty(check.MinimumSubstitutes) && number == Limit(check.Minimum)) return check.MinimumSubstitutes.Split(';')[0];
-				var substitute = Pairs(check.Substitutes).FirstOrDefault(p => decimal.Parse(p.Value, CultureInfo.InvariantCulture) == number);
-				if (substitute.Key != null) return substitute.Key;
-				var digits = new string('0', check.Fractions);
-				var text = check.Format == "e+" ? number.ToString("0." + digits + "e+0", CultureInfo.InvariantCulture)
-					: number.ToString("F" + check.Fractions, CultureInfo.InvariantCulture);
-				return (text + " " + unit).Trim();
-			}
+			var converter = Converter;
+			if (converter != null) return converter.ConvertToString(new Context(Owner), CultureInfo.InvariantCulture, value);
+			if (value == null || value is IUiRange || value is Enum || value is bool || value is string) return Convert.ToString(value, CultureInfo.InvariantCulture);
+			var number = Convert.ToDecimal(value, CultureInfo.InvariantCulture);
+			var unit = Units[0].Name;
+			var selection = Selections.FirstOrDefault(s => s.Value == number);
+			if (selection != null) return selection.ToText(unit);
+			var check = Get<NumericCheckAttribute>();
+			if (check == null) return number.ToString(CultureInfo.InvariantCulture);
+			if (!string.IsNullOrEmpty(check.MinimumSubstitutes) && number == Limit(check.Minimum)) return check.MinimumSubstitutes.Split(';')[0];
+			var substitute = Pairs(check.Substitutes).FirstOrDefault(p => decimal.Parse(p.Value, CultureInfo.InvariantCulture) == number);
+			if (substitute.Key != null) return substitute.Key;
+			var digits = new string('0', check.Fractions);
+			var text = check.Format == "e+" ? number.ToString("0." + digits + "e+0", CultureInfo.InvariantCulture)
+				: number.ToString("F" + check.Fractions, CultureInfo.InvariantCulture);
+			return (text + " " + unit).Trim();
 		}
 
 		/// <summary>Sets the property from text as the grid does; returns why it was refused, or null.</summary>
@@ -323,18 +321,18 @@ namespace Brimerel.MethodEditor.Link.PropertyGrids
 			decimal number;
 			var substituted = true;
 			var selection = selections.FirstOrDefault(s => string.Equals(s.ToText(Units[0].Name), text, StringComparison.OrdinalIgnoreCase));
+			var substitute = check != null ? Pairs(check.Substitutes).FirstOrDefault(p => p.Key == text) : default(KeyValuePair<string, string>);
 			if (selection != null) number = selection.Value;
 			else if (check != null && check.MinimumSubstitutes != null && check.MinimumSubstitutes.Split(';').Contains(text, StringComparer.OrdinalIgnoreCase))
 				number = Limit(check.Minimum);
-			else if (check != null && Pairs(check.Substitutes).Any(p => p.Key == text))
-				number = decimal.Parse(Pairs(check.Substitutes).First(p => p.Key == text).Value, CultureInfo.InvariantCulture);
+			else if (substitute.Key != null)
+				number = decimal.Parse(substitute.Value, CultureInfo.InvariantCulture);
 			else
 			{
 				substituted = false;
 				var match = Regex.Match(text, @"^([-+0-9.eE]+)\s*(\S*)$");
-				var unit = match.Groups[2].Value.Length == 0 ? Units[0]
+				var unit = !match.Success ? null : match.Groups[2].Value.Length == 0 ? Units[0]
 					: Units.FirstOrDefault(u => string.Equals(u.Name, match.Groups[2].Value, StringComparison.OrdinalIgnoreCase));
-				if (!match.Success) unit = null;
 				if (unit == null) throw new FormatException("not a number: " + text);
 				number = decimal.Parse(match.Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture) * unit.Factor;
 				if (check != null) number = Math.Round(number, check.Fractions);
@@ -364,14 +362,14 @@ namespace Brimerel.MethodEditor.Link.PropertyGrids
 		/// <summary>The value of a view's member (property, field or method without arguments) of any visibility.</summary>
 		public static object MemberValue(object owner, string name)
 		{
-			const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
+			const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 			for (var type = owner.GetType(); type != null; type = type.BaseType)
 			{
-				var property = type.GetProperty(name, all | BindingFlags.DeclaredOnly);
+				var property = type.GetProperty(name, all);
 				if (property != null) return property.GetValue(owner, null);
-				var method = type.GetMethod(name, all | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+				var method = type.GetMethod(name, all, null, Type.EmptyTypes, null);
 				if (method != null) return method.Invoke(owner, null);
-				var field = type.GetField(name, all | BindingFlags.DeclaredOnly);
+				var field = type.GetField(name, all);
 				if (field != null) return field.GetValue(owner);
 			}
 			throw new MissingMemberException(owner.GetType().Name, name);
@@ -406,8 +404,8 @@ namespace Brimerel.MethodEditor.Link.PropertyGrids
 		/// <summary>The shown property of the grid with this name.</summary>
 		public static GridProperty Find(object view, string name)
 		{
-			return Read(view).FirstOrDefault(p => p.Name == name && p.IsVisible)
-				?? Read(view).FirstOrDefault(p => p.Name == name);
+			var named = Read(view).Where(p => p.Name == name).ToList();
+			return named.FirstOrDefault(p => p.IsVisible) ?? named.FirstOrDefault();
 		}
 	}
 }
