@@ -17,6 +17,7 @@ namespace HighRise.Tests
 			Assert.Equal("1e6", Host.Text(fs, "AgcTarget"));
 			Assert.Equal("auto", Host.Text(fs, "MaxInjectTime"));
 			Assert.Equal("50-500 m/z", Host.Text(fs, "MassRange"));
+			Assert.Equal(new[] { 50m, 500m }, new[] { fs.IsolationRange.Start, fs.IsolationRange.End });
 			Assert.True(Host.Property(fs.PropertyContent, "PolarityPositive").IsReadOnly);
 			Assert.Equal("Full MS or SIM scan without HCD", fs.Get(DescriptionType.Text));
 			Assert.NotNull(Host.Set(fs, "Microscans", "2"));

@@ -125,6 +125,7 @@ namespace Brimerel.MethodEditor.HighRise.FS
                 AgcTarget = 1000000;
                 MaxInjectTime = MaxInjectTimeMinimum;
                 MassRange.Set(InstrumentValues.MassRangeDefaultMinimum, InstrumentValues.MassRangeDefaultMaximum);
+                IsolationRange.Set(MassRange);
                 ResetModified();
             }
         }
