@@ -30,6 +30,20 @@ namespace HighRise.Tests
 		}
 
 		[Fact]
+		public void PrmScanRangeEditIsAnEntry()
+		{
+			var host = new Host();
+			host.Values.UserRole = UserRole.Developer;
+			host.Toolbox.Method.Inclusion.Masses.Add(445.12m);
+			var prm = host.Add("PRM");
+			Assert.Null(Host.Set(prm, "MsxCount", "2"));
+			Save(host);
+			Assert.Null(Host.Set(prm, "MassRange", "100-400"));
+			Assert.Equal(new[] { "PRM.SIM.Scan range|100-400 m/z|50-500 m/z" },
+				host.Toolbox.Audit().Select(e => e.Path + "|" + e.After + "|" + e.Before));
+		}
+
+		[Fact]
 		public void TopNScanRangesAddedAndDeleted()
 		{
 			var host = new Host();

@@ -289,6 +289,8 @@ namespace Brimerel.MethodEditor.HighRise.TargetedHcd
 			reporter.AddValue("IsolationOffset", PrometheusElements.IsolationOffset, IsolationOffsetMinimum, IsolationOffsetMaximum);
 			reporter.AddValue("DdFirstMassMsMs", PrometheusElements.DdFirstMassMsMs);
 			reporter.AddValue("HcdEnergyMsMs", PrometheusElements.HcdEnergyMsMs);
+			reporter.PopStackNewGroups(SIM);
+			reporter.AddValue("MassRange", PrometheusElements.ScanMassRange);
 		}
 
 		#region Reporting
