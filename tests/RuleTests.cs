@@ -127,6 +127,7 @@ namespace HighRise.Tests
 			Assert.False(tb.EstablishLink(topN, host.Hidden("TopNComponent.2")));
 			Assert.False(tb.EstablishLink(qq, host.Hidden("TopNComponent.2"), true));
 			Assert.True(tb.EstablishLink(topN, host.Hidden("TopNComponent.2"), true));
+			Assert.False(tb.EstablishLink((PrometheusAction)topN.CompoundChildren[0], host.Hidden("TopN_MsMs.2")));
 			Assert.Equal(2, tb.Method.Segment.Children.Count);
 			Assert.Single(topN.Children);
 			Assert.Single(qq.Children);

@@ -104,7 +104,7 @@ namespace Brimerel.MethodEditor.HighRise.TopN
 		public override bool CanLinkTo(Link.IAction parentCandidate)
 		{
 			if (parentCandidate == null) return false;
-			return parentCandidate is TopN_Fullscan;
+			return parentCandidate is TopN_Fullscan && !(parentCandidate is TopN_FullscanComponent);
 		}
 		public override bool Accepts(Link.INode orphan) { return false; }
 
