@@ -36,8 +36,12 @@ namespace HighRise.Tests
 		public void ReportModeHasALinePerSettingAndTextModeIndentedLines()
 		{
 			var host = CiMethane();
+			var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
 			var report = host.Toolbox.Summarize(SummaryMode.Report).Replace("\r", "").Split('\n');
+			System.Threading.Thread.CurrentThread.CurrentCulture = culture;
 			Assert.Equal(14, report.Count(l => l.Length > 0));
+			Assert.Contains("CI gas flow\t2.00\tmL/min\t", report);
 			Assert.Contains("Emission current\t50.0\tμA\t", report);
 			var text = host.Toolbox.Summarize(SummaryMode.Text).Replace("\r", "").Split('\n');
 			Assert.Equal("EI/CI Source", text[0]);

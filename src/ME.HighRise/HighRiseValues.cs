@@ -804,7 +804,7 @@ namespace Brimerel.MethodEditor.HighRise
                             builder.AppendLine(UiIonizationModeValueName + "\t" +
                                                GetIonizationMode(IonizationModeValue) + "\t");
                             builder.AppendLine(UiCIGasTypeValueName + "\t" + GetCIGasType(CIGasTypeValue) + "\t");
-                            builder.AppendLine(UiCIGasFlowValueName + "\t" + string.Format("{0:0.00}", CIGasFlowValue) +
+                            builder.AppendLine(UiCIGasFlowValueName + "\t" + string.Format(culture, "{0:0.00}", CIGasFlowValue) +
                                                "\t" + UnitFlow + "\t");
                             builder.AppendLine(UiUseTuneEmissionCurrentValueName + "\t" +
                                                UseTuneEmissionCurrentValue.ToString() + "\t");
