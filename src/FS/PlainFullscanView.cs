@@ -277,7 +277,7 @@ namespace Brimerel.MethodEditor.HighRise.FS
             reporter.AddValue("TimeRange", PrometheusElements.ScanRange);
             reporter.PopStackNewGroups(GEN);
 
-            reporter.AddValue(1 == IonizationModeInt ? "Polarity" : "PolarityPositive", PrometheusElements.Polarity);
+            reporter.AddValue(IonizationModeInt == (int)HighRiseValues.IonizationModeType.CI ? "Polarity" : "PolarityPositive", PrometheusElements.Polarity);
 
             reporter.PopStackNewGroups(FS);
             reporter.AddValue("Microscans", PrometheusElements.Microscans);

@@ -455,7 +455,7 @@ class QuanQualFullscanView : PrometheusActionView
         reporter.AddValue("TimeRange", PrometheusElements.Runtime);
 
         reporter.PopStackNewGroups(GEN);
-        reporter.AddValue(IonizationModeInt==1?"Polarity":"PolarityPositive",
+        reporter.AddValue(IonizationModeInt==(int)HighRiseValues.IonizationModeType.CI?"Polarity":"PolarityPositive",
             PrometheusElements.Polarity);
 
         if (msmsView != null && !reporter.SupportsCfr21)

@@ -97,7 +97,6 @@ namespace Brimerel.MethodEditor.HighRise.QuanQual
         [Link.PropertyGrids.Lend(typeof(QuanQualFullscanView), ParentCollect = true)]
         [Link.PropertyGrids.NumericSelection("0", "―")]
         [Link.PropertyGrids.NumericSelection("1", "on")]
-        [Link.PropertyGrids.Lend(typeof(QuanQualFullscanView), ParentCollect = true)]
         [ReadOnly(true)]
         public int Inclusion
         {
@@ -333,7 +332,7 @@ namespace Brimerel.MethodEditor.HighRise.QuanQual
             }
         }
         [Browsable(false)]
-        internal decimal DefaultValueHcd { get { return 35; } }
+        internal decimal DefaultValueHcd { get { return QuanQualMsMs.DefaultNce; } }
 
         [Category("dd-MS²")]
         [DisplayName("(N)CE / stepped (N)CE")]

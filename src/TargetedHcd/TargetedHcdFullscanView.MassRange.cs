@@ -3,7 +3,6 @@ using System.ComponentModel;
 using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Generic.Reporter;
 using Brimerel.MethodEditor.Link.PropertyGrids;
-using Brimerel.MethodEditor.Link.Tasks;
 
 namespace Brimerel.MethodEditor.HighRise.TargetedHcd
 {

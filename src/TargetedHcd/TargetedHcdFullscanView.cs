@@ -254,7 +254,7 @@ namespace Brimerel.MethodEditor.HighRise.TargetedHcd
 		}
 
 		[Browsable(false)]
-		internal decimal DefaultValueHcd { get { return new decimal(35); } }
+		internal decimal DefaultValueHcd { get { return TargetedHcdFullscan.DefaultNce; } }
 
 		[Category(MS2)]
 		[DisplayName("(N)CE / stepped (N)CE")]
@@ -274,7 +274,7 @@ namespace Brimerel.MethodEditor.HighRise.TargetedHcd
 			reporter.StackNewGroups(GEN);
 			reporter.AddValue("TimeRange", PrometheusElements.MethodDuration);
 			reporter.PopStackNewGroups(GEN);
-			reporter.AddValue((IonizationModeInt == 1 ? "Polarity" : "PolarityPositive"), PrometheusElements.Polarity);
+			reporter.AddValue(IonizationModeInt == (int)HighRiseValues.IonizationModeType.CI ? "Polarity" : "PolarityPositive", PrometheusElements.Polarity);
 			if (!reporter.SupportsCfr21)
 				reporter.AddValue("Inclusion", PrometheusElements.TricksLibraryMenu);
 			reporter.PopStackNewGroups(MS2);

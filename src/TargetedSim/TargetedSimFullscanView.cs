@@ -3,7 +3,6 @@ using System.ComponentModel;
 using Brimerel.MethodEditor.Generic;
 using Brimerel.MethodEditor.Generic.Reporter;
 using Brimerel.MethodEditor.Link.PropertyGrids;
-using Brimerel.MethodEditor.Link.Tasks;
 
 namespace Brimerel.MethodEditor.HighRise.TargetedSim
 {
@@ -329,8 +328,8 @@ namespace Brimerel.MethodEditor.HighRise.TargetedSim
 			reporter.AddValue(nameof(TimeRange), PrometheusElements.Runtime);
 			reporter.PopStackNewGroups(TM);
 
-			var isPositive = IonizationModeInt == (int)Ionization.Modes.NegativeESI;
-			reporter.AddValue(isPositive ? nameof(Polarity) : nameof(PolarityPositive), PrometheusElements.Polarity);
+			var isCi = IonizationModeInt == (int)HighRiseValues.IonizationModeType.CI;
+			reporter.AddValue(isCi ? nameof(Polarity) : nameof(PolarityPositive), PrometheusElements.Polarity);
 			if (!reporter.SupportsCfr21)
 				reporter.AddValue(nameof(Inclusion), PrometheusElements.Inclusion);
 			reporter.PopStackNewGroups(SIM);

@@ -294,7 +294,7 @@ namespace Brimerel.MethodEditor.HighRise.TopN {
             }
             string rangeName = string.Format(System.Globalization.NumberFormatInfo.InvariantInfo, "MassRange{0}", index + 2);
             if(sourceRange != null && targetRange != null) {
-                reporter.AddValue((PrometheusActionView)this, rangeName, sourceRange.MassRange, targetRange.MassRangeBackup);
+                reporter.AddValue(this, rangeName, sourceRange.MassRange, targetRange.MassRangeBackup);
                 return;
             }
 
@@ -317,7 +317,7 @@ namespace Brimerel.MethodEditor.HighRise.TopN {
             }
 
             if(sourceRange != null) {
-                reporter.AddValue((PrometheusActionView)this, rangeName, sourceRange.MassRange, sourceRange.MassRangeBackup);
+                reporter.AddValue(this, rangeName, sourceRange.MassRange, sourceRange.MassRangeBackup);
             }
         }
 
@@ -328,7 +328,7 @@ namespace Brimerel.MethodEditor.HighRise.TopN {
             reporter.StackNewGroups(GEN);
             reporter.AddValue("TimeRange", PrometheusElements.Scan_HighRise);
             reporter.PopStackNewGroups(GEN);
-            reporter.AddValue((IonizationModeInt == 1) ? "Polarity" : "PolarityPositive", PrometheusElements.Scan_All);
+            reporter.AddValue(IonizationModeInt == (int)HighRiseValues.IonizationModeType.CI ? "Polarity" : "PolarityPositive", PrometheusElements.Scan_All);
             if(msmsView != null) {
                 reporter.AddValue(firstChild, "Inclusion", PrometheusElements.Scan_InclusionList);
                 reporter.AddValue(firstChild, "Exclusion", PrometheusElements.Scan_ExclusionList);

@@ -164,7 +164,7 @@ namespace Brimerel.MethodEditor.HighRise.TopN
         }
         [Browsable(false)]
         internal Decimal MsxCountMaximum {
-            get { return (Decimal) m_instrumentValues.MsxCountMaximum; }
+            get { return m_instrumentValues.MsxCountMaximum; }
         }
         [Category("dd-MS² / dd-SIM"), DisplayName("MSX count"), DescriptionName("MSX count", typeof(HighRiseDescriptions)), NumericCheck("1", "MsxCountMaximum", 0), ShowIf("ShowMsxCount"), Lend(typeof(TopN_FullscanView), ParentCollect = true), RefreshProperties(RefreshProperties.All)]
         public int MsxCountMsMs {
@@ -240,7 +240,7 @@ namespace Brimerel.MethodEditor.HighRise.TopN
 
         [Browsable(false)]
         internal Decimal DefaultValueHcd {
-            get { return new Decimal(30); }
+            get { return TopN_MsMs.DefaultNce; }
         }
 
         [Category("dd-MS² / dd-SIM"), DisplayName("(N)CE / stepped (N)CE"), DescriptionName("(N)CE / stepped (N)CE_MsMs", typeof (HighRiseDescriptions)), Lend(typeof(TopN_FullscanView), ParentCollect = true),RefreshProperties(RefreshProperties.All), DefaultValueFor(typeof(decimal), "DefaultValueHcd", Indirect = true), Editor(typeof(CollisionEnergyEditor), typeof(System.Drawing.Design.UITypeEditor)), Editor(typeof(CollisionEnergyConverter0), typeof(TypeConverter))]
@@ -287,7 +287,7 @@ namespace Brimerel.MethodEditor.HighRise.TopN
                 if (ratio <= Decimal.Zero || it <= Decimal.Zero) {
                     return ratio == Decimal.Zero ? Decimal.Zero : -Decimal.One;
                 }
-                return ratio / new Decimal(100) * agc / it * new Decimal(1000);
+                return ratio / 100m * agc / it * 1000m;
             }
         }
         [Category("dd Settings"), DisplayName("Apex trigger"), DescriptionName("Apex trigger", typeof(HighRiseDescriptions)), Lend(typeof(TopN_FullscanView), ParentCollect = true)]

@@ -81,14 +81,6 @@ namespace Brimerel.MethodEditor.Link.Linq
 	public static class NodeQueries { }
 }
 
-namespace Brimerel.MethodEditor.Link.Tasks
-{
-	public static class Ionization
-	{
-		public enum Modes { PositiveESI = 0, NegativeESI = 1 }
-	}
-}
-
 namespace Brimerel.MethodEditor.Link.Data
 {
 	public interface IChanged
