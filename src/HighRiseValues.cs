@@ -284,23 +284,23 @@ namespace Brimerel.MethodEditor.HighRise
         /// <param name="o"><see cref="InstrumentValues.CopyTo(InstrumentValues)"/></param>
         public override void CopyTo(InstrumentValues o)
         {
-            HighRiseValues komponent = o as HighRiseValues;
-            if (komponent != null)
+            HighRiseValues highRiseValues = o as HighRiseValues;
+            if (highRiseValues != null)
             {
                 // copy all settings
-                komponent.StartDelayValue = StartDelayValue;
-                komponent.MSTransferLineTempValue = MSTransferLineTempValue;
-                komponent.IonSourceTempValue = IonSourceTempValue;
-                komponent.IonizationModeValue = IonizationModeValue;
-                komponent.CIGasTypeValue = CIGasTypeValue;
-                komponent.CIGasFlowValue = CIGasFlowValue;
-                komponent.UseTuneEmissionCurrentValue = UseTuneEmissionCurrentValue;
-                komponent.EmissionCurrentValue = EmissionCurrentValue;
-                komponent.UseTuneElectronEnergyValue = UseTuneElectronEnergyValue;
-                komponent.ElectronEnergyValue = ElectronEnergyValue;
-                komponent.UseTuneCLTOffsetValue = UseTuneCLTOffsetValue;
-                komponent.CLTOffsetValue = CLTOffsetValue;
-                komponent.CalGasLevelValue = CalGasLevelValue;
+                highRiseValues.StartDelayValue = StartDelayValue;
+                highRiseValues.MSTransferLineTempValue = MSTransferLineTempValue;
+                highRiseValues.IonSourceTempValue = IonSourceTempValue;
+                highRiseValues.IonizationModeValue = IonizationModeValue;
+                highRiseValues.CIGasTypeValue = CIGasTypeValue;
+                highRiseValues.CIGasFlowValue = CIGasFlowValue;
+                highRiseValues.UseTuneEmissionCurrentValue = UseTuneEmissionCurrentValue;
+                highRiseValues.EmissionCurrentValue = EmissionCurrentValue;
+                highRiseValues.UseTuneElectronEnergyValue = UseTuneElectronEnergyValue;
+                highRiseValues.ElectronEnergyValue = ElectronEnergyValue;
+                highRiseValues.UseTuneCLTOffsetValue = UseTuneCLTOffsetValue;
+                highRiseValues.CLTOffsetValue = CLTOffsetValue;
+                highRiseValues.CalGasLevelValue = CalGasLevelValue;
             }
             base.CopyTo(o);
         }

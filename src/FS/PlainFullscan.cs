@@ -19,7 +19,7 @@ namespace Brimerel.MethodEditor.HighRise.FS
                     PrometheusElements.MassRange |
                     PrometheusElements.MsMsSettings | PrometheusElements.ScanSettings;
             m_view = new PlainFullscanView(this);
-            ((Link.Data.IChanged)MassRange).Changed += MassRange_Changed;
+            MassRange.Changed += MassRange_Changed;
         }
 
         protected override void Dispose(bool disposeEvenManagedStuff)
@@ -28,7 +28,7 @@ namespace Brimerel.MethodEditor.HighRise.FS
             {
                 try
                 {
-                    ((Link.Data.IChanged)MassRange).Changed -= MassRange_Changed;
+                    MassRange.Changed -= MassRange_Changed;
                 }
                 catch { }
             }

@@ -22,8 +22,8 @@ namespace Brimerel.MethodEditor.HighRise.QuanQual
         {
             Relevant = PrometheusElements.Quanquals;
             m_view = new QuanQualFullscanView(this);
-            ((IChanged)MassRange).Changed += new EventHandler(Range_Changed);
-            ((IChanged)IsolationRange).Changed += new EventHandler(Range_Changed);
+            MassRange.Changed += Range_Changed;
+            IsolationRange.Changed += Range_Changed;
         }
 
         protected override void Dispose(bool disposeEvenManagedStuff)
@@ -32,8 +32,8 @@ namespace Brimerel.MethodEditor.HighRise.QuanQual
             {
                 try
                 {
-                    ((IChanged)MassRange).Changed -= new EventHandler(Range_Changed);
-                    ((IChanged)IsolationRange).Changed -= new EventHandler(Range_Changed);
+                    MassRange.Changed -= Range_Changed;
+                    IsolationRange.Changed -= Range_Changed;
                 }
                 catch { }
                 try
@@ -130,11 +130,11 @@ namespace Brimerel.MethodEditor.HighRise.QuanQual
         {
             if ((desired & Cfr21Entry.Type.StorageFull) != 0)
             {
-                var invExp = NodeTools.FindLeaf<ITableInclusion>(Toolbox.FindUp<IMethod>(this));
-                if (invExp != null && invExp.DataRows < 1)
+                var inclusion = NodeTools.FindLeaf<ITableInclusion>(Toolbox.FindUp<IMethod>(this));
+                if (inclusion != null && inclusion.DataRows < 1)
                 {
-                    var invString = Get( DescriptionType.Trace ) + ".General." + SummaryHelperInvariant.GetName(typeof(QuanQualFullscanView), "Inclusion");
-                    items.Add(new Cfr21Entry(Cfr21Entry.Type.StorageFull, "Inclusion list is empty", invString));
+                    var path = Get( DescriptionType.Trace ) + ".General." + SummaryHelperInvariant.GetName(typeof(QuanQualFullscanView), "Inclusion");
+                    items.Add(new Cfr21Entry(Cfr21Entry.Type.StorageFull, "Inclusion list is empty", path));
                 }
             }
 

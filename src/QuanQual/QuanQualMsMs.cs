@@ -221,12 +221,12 @@ class QuanQualMsMs : HighRiseAction
 
     public override void Layout(IPosition upperLeft)
     {
-        IRange rangeX = Toolbox.CreateRange(-1, 0);
+        IRange tinyRange = Toolbox.CreateRange(-1, 0);
 
-        CoreBounds.RangeX = rangeX;
-        CoreBounds.RangeY = rangeX;
-        Bounds.RangeX = rangeX;
-        Bounds.RangeY = rangeX;
+        CoreBounds.RangeX = tinyRange;
+        CoreBounds.RangeY = tinyRange;
+        Bounds.RangeX = tinyRange;
+        Bounds.RangeY = tinyRange;
     }
 
 
@@ -275,7 +275,7 @@ class QuanQualMsMs : HighRiseAction
 
         if (fullscan != null)
         {
-            this.DdMasterId = fullscan.MasterId;
+            DdMasterId = fullscan.MasterId;
         }
     }
 

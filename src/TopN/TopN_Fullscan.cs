@@ -138,14 +138,13 @@ namespace Brimerel.MethodEditor.HighRise.TopN
 		internal void SetCompoundChildren(int count)
 		{
 			count = Math.Max(count, 0);
-			bool doChange;
 			var linkCount = CompoundChildren.Count;
 			for (var i = linkCount - 1; i >= count; i--)
 			{
 				Toolbox.Destroy(CompoundChildren[i]);
 			}
 			
-			doChange = false;
+			bool doChange = false;
 			for (var i = linkCount; i < count; i++ )
 			{
 				doChange = true;

@@ -26,7 +26,7 @@ namespace Brimerel.MethodEditor.HighRise.TopN
 
 			m_view = new TopN_MsMsView(this);
 
-			((Link.Data.IChanged)IsolationRange).Changed += new EventHandler(Range_Changed);
+			IsolationRange.Changed += Range_Changed;
 
 			Parent_ContentChanged();
 		}
@@ -40,7 +40,7 @@ namespace Brimerel.MethodEditor.HighRise.TopN
 			if (disposeEvenManagedStuff)
 			{
 				// release managed resources here
-				try { ((Link.Data.IChanged)IsolationRange).Changed -= new EventHandler(Range_Changed); }
+				try { IsolationRange.Changed -= Range_Changed; }
 				catch { }
 			}
 			base.Dispose(disposeEvenManagedStuff);
@@ -56,11 +56,11 @@ namespace Brimerel.MethodEditor.HighRise.TopN
 		{
 			if (InDeserialization) return;
 			if (m_view != null) m_view.Recheck();
-			var p = Parent as TopN_Fullscan;
-			if (p != null)
+			var fullscan = Parent as TopN_Fullscan;
+			if (fullscan != null)
 			{
-				Polarity = p.Polarity;
-				SourceEnergy = p.SourceEnergy;
+				Polarity = fullscan.Polarity;
+				SourceEnergy = fullscan.SourceEnergy;
 			}
 		}
 		private void Parent_ContentChanged(object sender, EventArgs e)
@@ -114,11 +114,11 @@ namespace Brimerel.MethodEditor.HighRise.TopN
 			set
 			{
 				// handle events on parent...
-				if (Parent != null) ((Link.INode)Parent).ContentChanged -= new EventHandler(Parent_ContentChanged);
+				if (Parent != null) Parent.ContentChanged -= Parent_ContentChanged;
 				base.Parent = value;
 				if (Parent != null)
 				{
-					((Link.INode)Parent).ContentChanged += new EventHandler(Parent_ContentChanged);
+					Parent.ContentChanged += Parent_ContentChanged;
 					Parent_ContentChanged();
 				}
 			}
@@ -140,7 +140,7 @@ namespace Brimerel.MethodEditor.HighRise.TopN
 				base.New();
 
 				HcdEnergies = new Generic.CollisionEnergies(InstrumentValues, new decimal[] { DefaultNce });
-				AgcTarget = 0x186A0;
+				AgcTarget = 100000;
 				MaxInjectTime = 50M;
 				Loop_Count = 5;
 
@@ -158,14 +158,14 @@ namespace Brimerel.MethodEditor.HighRise.TopN
 		public override void SerializationPrepare(Toolbox.Serialization.ICounter counter)
 		{
 			base.SerializationPrepare(counter);
-			var p = Parent as TopN_Fullscan;
-			if (p != null) DdMasterId = p.MasterId;
+			var fullscan = Parent as TopN_Fullscan;
+			if (fullscan != null) DdMasterId = fullscan.MasterId;
 		}
 
 		public override XmlNode Serialize(XmlNode parent)
 		{
 			var previousRelevant = Relevant;
-			if (HcdEnergies.Count > 0) Relevant = previousRelevant & ~(Generic.PrometheusElements)4L;
+			if (HcdEnergies.Count > 0) Relevant = previousRelevant & ~Generic.PrometheusElements.MassRange;
 			var node =  base.Serialize(parent);
 			Relevant = previousRelevant;
 			return node;
@@ -178,8 +178,8 @@ namespace Brimerel.MethodEditor.HighRise.TopN
 			base.DeserializeValues(values);
 
 			IsolationRange.Start = InstrumentValues.IsolationWidthDummy;
-			Toolbox.Serialization.ISerializationAttributes sa;
-			IsolationRange.End = values.RetrieveDecimal("Isolation_high", out sa, UnitsMz);
+			Toolbox.Serialization.ISerializationAttributes attributes;
+			IsolationRange.End = values.RetrieveDecimal("Isolation_high", out attributes, UnitsMz);
 		}
 
 		public override bool FinishDeserialization()
