@@ -6,7 +6,7 @@ using Xunit;
 
 namespace HighRise.Tests
 {
-	/// <summary>Job 10: the audit trail and the storage state.</summary>
+	/// <summary>The audit trail and the storage state.</summary>
 	public class AuditTests
 	{
 		private static void Save(Host host) { host.Toolbox.Save(Path.GetTempFileName()); }

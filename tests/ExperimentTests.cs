@@ -6,7 +6,7 @@ using Xunit;
 
 namespace HighRise.Tests
 {
-	/// <summary>Jobs 2 to 7: the experiments in the property grid and composing a method.</summary>
+	/// <summary>The experiments in the property grid and composing a method.</summary>
 	public class ExperimentTests
 	{
 		[Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace HighRise.Tests
 {
-	/// <summary>The rules the experiment jobs rest on.</summary>
+	/// <summary>The rules the experiments rest on.</summary>
 	public class RuleTests
 	{
 		[Fact]

@@ -7,7 +7,7 @@ using Gas = Brimerel.MethodEditor.HighRise.HighRiseValues.CIGasType;
 
 namespace HighRise.Tests
 {
-	/// <summary>Jobs 8 and 12: the EI/CI source settings and the property descriptions.</summary>
+	/// <summary>The EI/CI source settings and the property descriptions.</summary>
 	public class SettingsTests
 	{
 		private static string Text(Host host, string name) { return Host.Property(host.Settings, name).Text; }

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace HighRise.Tests
 {
-	/// <summary>Job 11: the instrument's summary and each experiment's report.</summary>
+	/// <summary>The instrument's summary and each experiment's report.</summary>
 	public class SummaryTests
 	{
 		private static Host CiMethane()
