@@ -51,7 +51,7 @@ namespace Brimerel.MethodEditor.HighRise
 			result.Add(new HiddenTool(new PlainFullscan1(Toolbox, values)));
 			result.Add(new HiddenTool(new PlainFullscan(Toolbox, values)));
 
-			result.Add(new ToolTemplate(new PlainFullscan(Toolbox, values), "General"));
+			result.Add(new ToolTemplate(new PlainFullscan(Toolbox, values), PlainFullscan.Templates));
 
 			#region TopN (DDA analysis)
 
@@ -72,7 +72,7 @@ namespace Brimerel.MethodEditor.HighRise
 				var fs = new TopN_Fullscan(Toolbox, values);
 				var ms = new TopN_MsMs(Toolbox, values);
 				Toolbox.EstablishLink(fs, ms);
-				result.Add(new ToolTemplate(fs, "General"));
+				result.Add(new ToolTemplate(fs, TopN_Fullscan.Templates));
 			}
 
 			#endregion
@@ -82,7 +82,7 @@ namespace Brimerel.MethodEditor.HighRise
 			result.Add(new HiddenTool(new TargetedSimFullscan1(Toolbox, values)));
 			result.Add(new HiddenTool(new TargetedSimFullscan(Toolbox, values)));
 
-			result.Add(new ToolTemplate(new TargetedSimFullscan(Toolbox, values), "General"));
+			result.Add(new ToolTemplate(new TargetedSimFullscan(Toolbox, values), TargetedSimFullscan.Templates));
 
 			#endregion
 
@@ -91,7 +91,7 @@ namespace Brimerel.MethodEditor.HighRise
 			result.Add(new HiddenTool(new TargetedHcdFullscan1(Toolbox, values)));
 			result.Add(new HiddenTool(new TargetedHcdFullscan(Toolbox, values)));
 
-			result.Add(new ToolTemplate(new TargetedHcdFullscan(Toolbox, values), "General"));
+			result.Add(new ToolTemplate(new TargetedHcdFullscan(Toolbox, values), TargetedHcdFullscan.Templates));
 
 			#endregion
 
@@ -109,7 +109,7 @@ namespace Brimerel.MethodEditor.HighRise
 				var fs = new QuanQualFullscan(Toolbox, values);
 				var ms = new QuanQualMsMs(Toolbox, values);
 				Toolbox.EstablishLink(fs, ms);
-				result.Add(new ToolTemplate(fs, "General"));
+				result.Add(new ToolTemplate(fs, QuanQualFullscan.Templates));
 			}
 
 			#endregion

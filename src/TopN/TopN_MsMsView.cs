@@ -33,7 +33,7 @@ namespace Brimerel.MethodEditor.HighRise.TopN
             //
             m_timeFactory = m_parent.Toolbox.CreateTimeRangePresenter(Decimal.Zero, m_instrumentValues.MethodTimeMaximum, 2, m_instrumentValues.ScanEventTimeMinimumDuration, false, "min", null, null);
             IList<IUnit> units = m_parent.Toolbox.CreateUnitList("s;ms=0.001;min=60;h=3600");
-            List<IValueReplacement> replacementsLc = new List<IValueReplacement>(new IValueReplacement[] { new ValueReplacement("―", Decimal.Zero) });
+            var replacementsLc = new List<IValueReplacement> { new ValueReplacement("―", Decimal.Zero) };
             m_lcHoldoffTimeFactory = m_parent.Toolbox.CreateRangePresenter(m_instrumentValues.LcHoldoffRangeMinimum, m_instrumentValues.LcHoldoffRangeMaximum, m_instrumentValues.LcHoldoffRangeFractionsRange, Decimal.Zero, false, units, replacementsLc, replacementsLc, null, null);
             m_lcHoldoffTimeFactory.GetRangeNames().Add(new RangeReplacement("―", StringComparison.CurrentCultureIgnoreCase, Decimal.Zero, Decimal.Zero, false));
             m_lcHoldoffTimeFactory.GetRangeNames().Add(new RangeReplacement("", StringComparison.CurrentCultureIgnoreCase, Decimal.Zero, Decimal.Zero, false));
@@ -120,13 +120,13 @@ namespace Brimerel.MethodEditor.HighRise.TopN
             set { m_parent.Microscans = value; }
         }
 
-        [Category("dd-MS² / dd-SIM"), DisplayName("Resolution"), DescriptionName("Resolution", typeof(HighRiseDescriptions)), NumericSelection(15000L, "{0:N0}"), NumericSelection(30000L, "{0:N0}"), NumericSelection(60000L, "{0:N0}"), NumericSelection(120000L, "{0:N0}"), NumericSelection(240000L, "{0:N0}", If = "HasIncreasedResolution"), Lend(typeof(TopN_FullscanView), ParentCollect = true)]
+        [Category("dd-MS² / dd-SIM"), DisplayName("Resolution"), DescriptionName("Resolution", typeof(HighRiseDescriptions)), NumericSelection(15000, "{0:N0}"), NumericSelection(30000, "{0:N0}"), NumericSelection(60000, "{0:N0}"), NumericSelection(120000, "{0:N0}"), NumericSelection(240000, "{0:N0}", If = "HasIncreasedResolution"), Lend(typeof(TopN_FullscanView), ParentCollect = true)]
         public Decimal ResolutionMsMs {
             get { return m_parent.Resolution; }
             set { m_parent.Resolution = (int) value; }
         }
 
-        [Category("dd-MS² / dd-SIM"), DisplayName("AGC target"), DescriptionName("AGC target", typeof(HighRiseDescriptions)), NumericSelection(20000L, "{0:0e0}"), NumericSelection(50000L, "{0:0e0}"), NumericSelection(100000L, "{0:0e0}"), NumericSelection(200000L, "{0:0e0}"), NumericSelection(500000L, "{0:0e0}"), NumericSelection(1000000L, "{0:0e0}"), NumericSelection(3000000L, "{0:0e0}"), NumericSelection(5000000L, "{0:0e0}"), Lend(typeof(TopN_FullscanView), ParentCollect = true), RefreshProperties(RefreshProperties.Repaint)]
+        [Category("dd-MS² / dd-SIM"), DisplayName("AGC target"), DescriptionName("AGC target", typeof(HighRiseDescriptions)), NumericSelection(20000, "{0:0e0}"), NumericSelection(50000, "{0:0e0}"), NumericSelection(100000, "{0:0e0}"), NumericSelection(200000, "{0:0e0}"), NumericSelection(500000, "{0:0e0}"), NumericSelection(1000000, "{0:0e0}"), NumericSelection(3000000, "{0:0e0}"), NumericSelection(5000000, "{0:0e0}"), Lend(typeof(TopN_FullscanView), ParentCollect = true), RefreshProperties(RefreshProperties.Repaint)]
         public int AgcTargetMsMs {
             get { return m_parent.AgcTarget; }
             set { m_parent.AgcTarget = value; }
@@ -142,7 +142,7 @@ namespace Brimerel.MethodEditor.HighRise.TopN
             get { return m_parent.MaxInjectTimeMinimum; }
         }
 
-        [Category("dd-MS² / dd-SIM"), DisplayName("Maximum IT"), DescriptionName("Maximum IT", typeof(HighRiseDescriptions)), NumericSelection(0L, "auto"), NumericSelection(50L, @"{0:F0} {1}"), NumericSelection(100L, @"{0:F0} {1}"), NumericSelection(200L, @"{0:F0} {1}"), NumericCheck("MaxInjectTimeMinimum", "MaxInjectTimeMaximum", 0, Units = "ms;s=1000", MinimumSubstitutes = "auto;"), Lend(typeof(TopN_FullscanView), ParentCollect = true)]
+        [Category("dd-MS² / dd-SIM"), DisplayName("Maximum IT"), DescriptionName("Maximum IT", typeof(HighRiseDescriptions)), NumericSelection(0, "auto"), NumericSelection(50, @"{0:F0} {1}"), NumericSelection(100, @"{0:F0} {1}"), NumericSelection(200, @"{0:F0} {1}"), NumericCheck("MaxInjectTimeMinimum", "MaxInjectTimeMaximum", 0, Units = "ms;s=1000", MinimumSubstitutes = "auto;"), Lend(typeof(TopN_FullscanView), ParentCollect = true)]
         public Decimal MaxInjectTimeMsMs {
             get {
                 return m_parent.MaxInjectTimeAutoGui;
