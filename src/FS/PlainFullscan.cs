@@ -15,7 +15,7 @@ namespace Brimerel.MethodEditor.HighRise.FS
         protected internal PlainFullscan(Link.Toolbox.IToolbox toolbox, InstrumentValues instrumentValues) :
             base(toolbox, instrumentValues, Resources.MethodFullMs)
         {
-            Relevant = PrometheusElements.Turbulent | PrometheusElements.UvPdCoordination | PrometheusElements.RuntimeState |
+            Relevant = PrometheusElements.Turbulent | PrometheusElements.UvPdCoordination | PrometheusElements.Runtime |
                     PrometheusElements.MassRange |
                     PrometheusElements.MsMsSettings | PrometheusElements.ScanSettings;
             m_view = new PlainFullscanView(this);

@@ -274,19 +274,19 @@ namespace Brimerel.MethodEditor.HighRise.FS
         public override void Inform(Reporter reporter)
         {
             reporter.StackNewGroups(GEN);
-            reporter.AddValue("TimeRange", PrometheusElements.ScanRange);
+            reporter.AddValue("TimeRange", PrometheusElements.Runtime);
             reporter.PopStackNewGroups(GEN);
 
             reporter.AddValue(IonizationModeInt == (int)HighRiseValues.IonizationModeType.CI ? "Polarity" : "PolarityPositive", PrometheusElements.Polarity);
 
             reporter.PopStackNewGroups(FS);
             reporter.AddValue("Microscans", PrometheusElements.Microscans);
-            reporter.AddValue("Resolution", PrometheusElements.FullResolution);
-            reporter.AddValue("AgcTarget", PrometheusElements.FullAgcTarget);
-            reporter.AddValue("MaxInjectTime", PrometheusElements.FullMaximumInjectTime, 
+            reporter.AddValue("Resolution", PrometheusElements.Resolution);
+            reporter.AddValue("AgcTarget", PrometheusElements.AgcTarget);
+            reporter.AddValue("MaxInjectTime", PrometheusElements.MaxInjectTime, 
                 MaxInjectTimeMinimum, MaxInjectTimeMaximum);
-            reporter.AddValue("MassRange", PrometheusElements.FullMassRange);
-            reporter.AddValue("SpectrumDataType", PrometheusElements.FullSpectrumDataType);
+            reporter.AddValue("MassRange", PrometheusElements.MassRange);
+            reporter.AddValue("SpectrumDataType", PrometheusElements.SpectrumDataType);
         }
 
         #endregion

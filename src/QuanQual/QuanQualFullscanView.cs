@@ -470,7 +470,7 @@ class QuanQualFullscanView : PrometheusActionView
         reporter.AddValue("AgcTarget", PrometheusElements.AgcTarget);
         reporter.AddValue("MaxInjectTime", PrometheusElements.MaxInjectTime, MaxInjectTimeMinimum, MaxInjectTimeMaximum);
         reporter.AddValue("Loop_Count", PrometheusElements.Loop_Count);
-        reporter.AddValue("MsxCount", PrometheusElements.Msx_Count, 1, MsxCountMaximum);
+        reporter.AddValue("MsxCount", PrometheusElements.MsxCount, 1, MsxCountMaximum);
         reporter.AddValue(this, "IsolationWindow", m_parent.IsolationRange.End, m_parent.IsolationRangeBackup.End,
             IsolationWindowMinimum, IsolationWindowMaximum);
         reporter.AddValue("IsolationOffset", PrometheusElements.IsolationOffset, IsolationOffsetMinimum, IsolationOffsetMaximum);
@@ -486,7 +486,7 @@ class QuanQualFullscanView : PrometheusActionView
             reporter.AddValue(msms, "MaxInjectTimeMsMs", PrometheusElements.MaxInjectTime, MaxInjectTimeMinimum,
                 MaxInjectTimeMaximum);
             reporter.AddValue(msms, "Loop_CountMsMs", PrometheusElements.Loop_Count);
-            reporter.AddValue(msms, "MsxCountMsMs", PrometheusElements.Msx_Count, 1, msmsView.MsxCountMaximum);
+            reporter.AddValue(msms, "MsxCountMsMs", PrometheusElements.MsxCount, 1, msmsView.MsxCountMaximum);
             if (!reporter.SupportsCfr21)
             {
                 reporter.AddValue(msmsView, "TopN_CountMsMs", null, null);

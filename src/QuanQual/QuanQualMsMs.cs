@@ -23,7 +23,7 @@ class QuanQualMsMs : HighRiseAction
     internal QuanQualMsMs(IToolbox toolbox, InstrumentValues instrumentValues) : base(toolbox, instrumentValues)
     {
         Relevant = PrometheusElements.Runtime | PrometheusElements.Polarity | PrometheusElements.Microscans | PrometheusElements.Loop_Count | 
-            PrometheusElements.MaxInjectTime | PrometheusElements.Resolution | PrometheusElements.AgcTarget | PrometheusElements.Msx_Count | 
+            PrometheusElements.MaxInjectTime | PrometheusElements.Resolution | PrometheusElements.AgcTarget | PrometheusElements.MsxCount | 
             PrometheusElements.IsolationOffset | PrometheusElements.DdFirstMass | PrometheusElements.Inclusion | PrometheusElements.ExcludeIsotopes | 
             PrometheusElements.DynamicExclusion | PrometheusElements.LcHoldoff | PrometheusElements.HcdEnergy | AdditionalRelevantElements;
         m_view = new QuanQualMsMsView(this);

@@ -41,7 +41,7 @@ namespace Brimerel.MethodEditor.HighRise.TargetedHcd
 		internal TargetedHcdFullscan(IToolbox toolbox, InstrumentValues instrumentValues)
 			: base(toolbox, instrumentValues, global::Brimerel.Prometheus.Resources.MethodQuanPrm)
 		{
-			Relevant = PrometheusElements.ScanMassRange | PrometheusElements.ParentMassRange |
+			Relevant = PrometheusElements.ScanMassRange | PrometheusElements.IsolationRange |
 				PrometheusElements.Resolution | PrometheusElements.IsolationOffset |
 				PrometheusElements.MaxInjectTime | PrometheusElements.AgcTarget |
 				PrometheusElements.Microscans |

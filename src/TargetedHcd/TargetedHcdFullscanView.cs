@@ -272,23 +272,23 @@ namespace Brimerel.MethodEditor.HighRise.TargetedHcd
 		public override void Inform(Generic.Reporter.Reporter reporter)
 		{
 			reporter.StackNewGroups(GEN);
-			reporter.AddValue("TimeRange", PrometheusElements.MethodDuration);
+			reporter.AddValue("TimeRange", PrometheusElements.Runtime);
 			reporter.PopStackNewGroups(GEN);
 			reporter.AddValue(IonizationModeInt == (int)HighRiseValues.IonizationModeType.CI ? "Polarity" : "PolarityPositive", PrometheusElements.Polarity);
 			if (!reporter.SupportsCfr21)
-				reporter.AddValue("Inclusion", PrometheusElements.TricksLibraryMenu);
+				reporter.AddValue("Inclusion", PrometheusElements.Inclusion);
 			reporter.PopStackNewGroups(MS2);
-			reporter.AddValue("Microscans", PrometheusElements.MicroscansFullMs);
-			reporter.AddValue("Resolution", PrometheusElements.ResolutionFullMs);
-			reporter.AddValue("AgcTarget", PrometheusElements.AgcTargetFullMs);
-			reporter.AddValue("MaxInjectTime", PrometheusElements.MaxInjectTimeFullMs, MaxInjectTimeMinimum, MaxInjectTimeMaximum);
-			reporter.AddValue("MsxCount", PrometheusElements.MsxCountMsMs, 1, MsxCountMaximum);
+			reporter.AddValue("Microscans", PrometheusElements.Microscans);
+			reporter.AddValue("Resolution", PrometheusElements.Resolution);
+			reporter.AddValue("AgcTarget", PrometheusElements.AgcTarget);
+			reporter.AddValue("MaxInjectTime", PrometheusElements.MaxInjectTime, MaxInjectTimeMinimum, MaxInjectTimeMaximum);
+			reporter.AddValue("MsxCount", PrometheusElements.MsxCount, 1, MsxCountMaximum);
 			reporter.AddValue("MsxIsochronousInjections", PrometheusElements.MsxIsochronousInjections);
 			reporter.AddValue(this, "IsolationWindow", m_parent.IsolationRange.End, m_parent.IsolationRangeBackup.End,
 				IsolationWindowMinimum, IsolationWindowMaximum);
 			reporter.AddValue("IsolationOffset", PrometheusElements.IsolationOffset, IsolationOffsetMinimum, IsolationOffsetMaximum);
-			reporter.AddValue("DdFirstMassMsMs", PrometheusElements.DdFirstMassMsMs);
-			reporter.AddValue("HcdEnergyMsMs", PrometheusElements.HcdEnergyMsMs);
+			reporter.AddValue("DdFirstMassMsMs", PrometheusElements.DdFirstMass);
+			reporter.AddValue("HcdEnergyMsMs", PrometheusElements.HcdEnergy);
 			reporter.PopStackNewGroups(SIM);
 			reporter.AddValue("MassRange", PrometheusElements.ScanMassRange);
 		}

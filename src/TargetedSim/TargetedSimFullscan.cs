@@ -36,7 +36,7 @@ namespace Brimerel.MethodEditor.HighRise.TargetedSim
 		internal TargetedSimFullscan(IToolbox toolbox, InstrumentValues instrumentValues)
 			: base(toolbox, instrumentValues, global::Brimerel.Prometheus.Resources.MethodTargetedSimFullMs)
 		{
-			Relevant = PrometheusElements.ScanMassRange | PrometheusElements.ParentMassRange |
+			Relevant = PrometheusElements.ScanMassRange | PrometheusElements.IsolationRange |
 				PrometheusElements.Resolution | PrometheusElements.IsolationOffset |
 				PrometheusElements.MaxInjectTime | PrometheusElements.AgcTarget |
 				PrometheusElements.Microscans |

@@ -335,7 +335,7 @@ namespace Brimerel.MethodEditor.HighRise.TargetedSim
 			reporter.PopStackNewGroups(SIM);
 			reporter.AddValue(nameof(Microscans), PrometheusElements.Microscans);
 			reporter.AddValue(nameof(Resolution), PrometheusElements.Resolution);
-			reporter.AddValue(nameof(AgcTarget), PrometheusElements.Agc);
+			reporter.AddValue(nameof(AgcTarget), PrometheusElements.AgcTarget);
 			reporter.AddValue(nameof(MaxInjectTime), PrometheusElements.MaxInjectTime, MaxInjectTimeMinimum, MaxInjectTimeMaximum);
 			reporter.AddValue(nameof(MsxCount), PrometheusElements.MsxCount, 1, MsxCountMaximum);
 			reporter.AddValue(this, nameof(IsolationWindow), m_parent.IsolationRange.End,

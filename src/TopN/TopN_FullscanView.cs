@@ -326,58 +326,58 @@ namespace Brimerel.MethodEditor.HighRise.TopN {
             var msmsView = (firstChild != null) ? firstChild.PropertyContent as TopN_MsMsView : null;
 
             reporter.StackNewGroups(GEN);
-            reporter.AddValue("TimeRange", PrometheusElements.Scan_HighRise);
+            reporter.AddValue("TimeRange", PrometheusElements.Runtime);
             reporter.PopStackNewGroups(GEN);
-            reporter.AddValue(IonizationModeInt == (int)HighRiseValues.IonizationModeType.CI ? "Polarity" : "PolarityPositive", PrometheusElements.Scan_All);
+            reporter.AddValue(IonizationModeInt == (int)HighRiseValues.IonizationModeType.CI ? "Polarity" : "PolarityPositive", PrometheusElements.Polarity);
             if(msmsView != null) {
-                reporter.AddValue(firstChild, "Inclusion", PrometheusElements.Scan_InclusionList);
-                reporter.AddValue(firstChild, "Exclusion", PrometheusElements.Scan_ExclusionList);
-                reporter.AddValue(firstChild, "Tags", PrometheusElements.Scan_Tags);
+                reporter.AddValue(firstChild, "Inclusion", PrometheusElements.Inclusion);
+                reporter.AddValue(firstChild, "Exclusion", PrometheusElements.Exclusion);
+                reporter.AddValue(firstChild, "Tags", PrometheusElements.Tags);
             }
             reporter.PopStackNewGroups(FS);
-            reporter.AddValue("Microscans", PrometheusElements.Scan_Microscans);
-            reporter.AddValue("Resolution", PrometheusElements.HighRise_Resolution);
-            reporter.AddValue("AgcTarget", PrometheusElements.Scan_AgcTarget);
-            reporter.AddValue("MaxInjectTime", PrometheusElements.Scan_MaximumInjectionTime, MaxInjectTimeMinimum, MaxInjectTimeMaximum);
+            reporter.AddValue("Microscans", PrometheusElements.Microscans);
+            reporter.AddValue("Resolution", PrometheusElements.Resolution);
+            reporter.AddValue("AgcTarget", PrometheusElements.AgcTarget);
+            reporter.AddValue("MaxInjectTime", PrometheusElements.MaxInjectTime, MaxInjectTimeMinimum, MaxInjectTimeMaximum);
             reporter.AddValue(this, "RangeCount", m_parent.CompoundChildren.Count + 1, m_parent.CompoundChildrenBackup.Count + 1);
-            reporter.AddValue(RangeCount <= 1 ? "MassRange" : "MassRange1", PrometheusElements.Scan_MassRange);
+            reporter.AddValue(RangeCount <= 1 ? "MassRange" : "MassRange1", PrometheusElements.MassRange);
             for(int i = 0; i < 7; i++) {
                 CompoundChildrenModifications(reporter, i);
             }
-            reporter.AddValue("SpectrumDataType", PrometheusElements.Prometheus_SpectrumDataType);
+            reporter.AddValue("SpectrumDataType", PrometheusElements.SpectrumDataType);
             if(msmsView != null) {
                 reporter.PopStackNewGroups(MSMS);
-                reporter.AddValue(firstChild, "MicroscansMsMs", PrometheusElements.Scan_Microscans);
-                reporter.AddValue(firstChild, "ResolutionMsMs", PrometheusElements.HighRise_Resolution);
-                reporter.AddValue(firstChild, "AgcTargetMsMs", PrometheusElements.Scan_AgcTarget);
-                reporter.AddValue(firstChild, "MaxInjectTimeMsMs", PrometheusElements.Scan_MaximumInjectionTime);
-                reporter.AddValue(firstChild, "Loop_CountMsMs", PrometheusElements.DD_LoopCount);
-                reporter.AddValue(firstChild, "MsxCountMsMs", PrometheusElements.DD_MsxCount, 1, msmsView.MsxCountMaximum);
+                reporter.AddValue(firstChild, "MicroscansMsMs", PrometheusElements.Microscans);
+                reporter.AddValue(firstChild, "ResolutionMsMs", PrometheusElements.Resolution);
+                reporter.AddValue(firstChild, "AgcTargetMsMs", PrometheusElements.AgcTarget);
+                reporter.AddValue(firstChild, "MaxInjectTimeMsMs", PrometheusElements.MaxInjectTime);
+                reporter.AddValue(firstChild, "Loop_CountMsMs", PrometheusElements.Loop_Count);
+                reporter.AddValue(firstChild, "MsxCountMsMs", PrometheusElements.MsxCount, 1, msmsView.MsxCountMaximum);
 
                 if(!reporter.SupportsCfr21) {
                     reporter.AddValue(msmsView, "TopN_CountMsMs", null, null);
                 }
                 reporter.AddValue(msmsView, "IsolationWindowMsMs", firstChild.IsolationRange.End, firstChild.IsolationRangeBackup.End, msmsView.IsolationWindowMinimum, msmsView.IsolationWindowMaximum);
-                reporter.AddValue(firstChild, "IsolationOffsetMsMs", PrometheusElements.HighField_IsolationWindowOffset, msmsView.IsolationOffsetMinimum, msmsView.IsolationOffsetMaximum);
+                reporter.AddValue(firstChild, "IsolationOffsetMsMs", PrometheusElements.IsolationOffset, msmsView.IsolationOffsetMinimum, msmsView.IsolationOffsetMaximum);
                 if(reporter.SupportsCfr21) {
-                    reporter.AddValue(firstChild, "HcdEnergyMsMs", PrometheusElements.Scan_CollisionEnergy);
-                    reporter.AddValue(firstChild, "MassRangeMsMs", PrometheusElements.Scan_MassRange);
-                    reporter.AddValue(firstChild, "DdFirstMassMsMs", PrometheusElements.DD_FirstMass);
+                    reporter.AddValue(firstChild, "HcdEnergyMsMs", PrometheusElements.HcdEnergy);
+                    reporter.AddValue(firstChild, "MassRangeMsMs", PrometheusElements.MassRange);
+                    reporter.AddValue(firstChild, "DdFirstMassMsMs", PrometheusElements.DdFirstMass);
                 } else {
-                    reporter.AddValue(firstChild, "MassRangeMsMs", PrometheusElements.Scan_MassRange);
-                    reporter.AddValue(firstChild, "DdFirstMassMsMs", PrometheusElements.DD_FirstMass);
-                    reporter.AddValue(firstChild, "HcdEnergyMsMs", PrometheusElements.Scan_CollisionEnergy);
+                    reporter.AddValue(firstChild, "MassRangeMsMs", PrometheusElements.MassRange);
+                    reporter.AddValue(firstChild, "DdFirstMassMsMs", PrometheusElements.DdFirstMass);
+                    reporter.AddValue(firstChild, "HcdEnergyMsMs", PrometheusElements.HcdEnergy);
                 }
-                reporter.AddValue(firstChild, "SpectrumDataTypeMsMs", PrometheusElements.Prometheus_SpectrumDataType);
+                reporter.AddValue(firstChild, "SpectrumDataTypeMsMs", PrometheusElements.SpectrumDataType);
                 reporter.PopStackNewGroups(DD);
                 reporter.AddValue(msmsView, "MinimumAgcTarget", firstChild.MinimumAgcTarget, firstChild.MinimumAgcTargetBackup);
                 if(!reporter.SupportsCfr21) {
                     reporter.AddValue(msmsView, "IntensityThreshold", null, null);
                 }
-                reporter.AddValue(firstChild, "LcHoldoff", PrometheusElements.DD_LcHoldoff);
-                reporter.AddValue(firstChild, "ExcludeIsotopes", PrometheusElements.DD_ExcludeIsotopes);
-                reporter.AddValue(firstChild, "DynamicExclusion", PrometheusElements.DD_DynamicExclusion, 0, msmsView.DynamicExclusionMaximum);
-                reporter.AddValue(firstChild, "PickOtherIfIdle", PrometheusElements.DD_TopSpeed);
+                reporter.AddValue(firstChild, "LcHoldoff", PrometheusElements.LcHoldoff);
+                reporter.AddValue(firstChild, "ExcludeIsotopes", PrometheusElements.ExcludeIsotopes);
+                reporter.AddValue(firstChild, "DynamicExclusion", PrometheusElements.DynamicExclusion, 0, msmsView.DynamicExclusionMaximum);
+                reporter.AddValue(firstChild, "PickOtherIfIdle", PrometheusElements.PickOtherIfIdle);
             }
         }
 
