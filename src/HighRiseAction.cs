@@ -15,7 +15,7 @@ namespace Brimerel.MethodEditor.HighRise
         /// This property exposed that bully doesn't export so we can easily show the value in the PropertyGrid
         /// and also restrict validation to the proper range
         /// </summary>
-        [CaseInsenitiveDyanmicInformation(true)]
+        [CaseInsensitiveDynamicInformation(true)]
         public virtual decimal MaxInjectTimeAutoGui
         {
             get
@@ -32,7 +32,7 @@ namespace Brimerel.MethodEditor.HighRise
             }
         }
 
-        [CaseInsenitiveDyanmicInformation(true)]
+        [CaseInsensitiveDynamicInformation(true)]
         public virtual decimal MaxInjectTimeAuto
         {
             get

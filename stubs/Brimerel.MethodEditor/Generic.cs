@@ -50,7 +50,7 @@ namespace Brimerel.MethodEditor.Generic
 	}
 
 	[AttributeUsage(AttributeTargets.All)]
-	public class CaseInsenitiveDyanmicInformationAttribute : Attribute { public CaseInsenitiveDyanmicInformationAttribute(bool value) { } }
+	public class CaseInsensitiveDynamicInformationAttribute : Attribute { public CaseInsensitiveDynamicInformationAttribute(bool value) { } }
 	[AttributeUsage(AttributeTargets.All)]
 	public class ValidInpAttribute : Attribute { public ValidInpAttribute(string syntax) { } }
 	[AttributeUsage(AttributeTargets.All)]
