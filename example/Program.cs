@@ -62,7 +62,7 @@ internal static class Program
 					foreach (var node in group.Select(t => (PrometheusAction)t.Node))
 						Console.WriteLine("  " + node.PublicName + string.Concat(node.Children.OfType<PrometheusAction>().Select(c => " (with " + c.PublicName + ")")));
 				}
-				Console.WriteLine("hidden: " + string.Join(", ", s_tools.Where(t => t.Hidden).Select(t => ((PrometheusAction)t.Node).SerializationName).Distinct()));
+				Console.WriteLine("hidden: " + string.Join(", ", s_tools.Where(t => t.Hidden).Select(t => ((PrometheusAction)t.Node).SerializationName)));
 				break;
 			case "add":
 				var tool = s_tools.FirstOrDefault(t => !t.Hidden && ((PrometheusAction)t.Node).PublicName == rest);

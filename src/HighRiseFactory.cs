@@ -62,9 +62,6 @@ namespace Brimerel.MethodEditor.HighRise
 			result.Add(new HiddenTool(new TopN_Fullscan(Toolbox, values)));
 			result.Add(new HiddenTool(new TopN_FullscanComponent(Toolbox, values)));
 			result.Add(new HiddenTool(new TopN_MsMs(Toolbox, values)));
-			result.Add(new HiddenTool(new TopN_Fullscan(Toolbox, values)));
-			result.Add(new HiddenTool(new TopN_FullscanComponent(Toolbox, values)));
-			result.Add(new HiddenTool(new TopN_MsMs(Toolbox, values)));
 			var value = values.ExperimentSelection;
 			if (value.GetValueOrDefault() == default(Experiment.Selection))
 			{

@@ -19,7 +19,7 @@ namespace HighRise.Tests
 				templates.Select(t => ((PrometheusAction)t.Node).PublicName));
 			Assert.Equal("TopN_MsMs.2", ((PrometheusAction)templates[1].Node.Children.Single()).SerializationName);
 			Assert.Equal("QuanQualMsMs.2", ((PrometheusAction)templates[4].Node.Children.Single()).SerializationName);
-			var hidden = host.Tools.Where(t => t.Hidden).Select(t => ((PrometheusAction)t.Node).SerializationName).Distinct();
+			var hidden = host.Tools.Where(t => t.Hidden).Select(t => ((PrometheusAction)t.Node).SerializationName);
 			var expected = new[] { "Fullscan", "TopN", "TopNComponent", "TopN_MsMs", "TargetedSimFullscan", "TargetedHcdFullscan", "QuanQualFullscan", "QuanQualMsMs" }
 				.SelectMany(n => new[] { n + ".1", n + ".2" });
 			Assert.Equal(expected.OrderBy(n => n), hidden.OrderBy(n => n));
