@@ -292,8 +292,8 @@ namespace Brimerel.MethodEditor.HighRise
                 highRiseValues.MSTransferLineTempValue = MSTransferLineTempValue;
                 highRiseValues.IonSourceTempValue = IonSourceTempValue;
                 highRiseValues.IonizationModeValue = IonizationModeValue;
-                highRiseValues.CIGasTypeValue = CIGasTypeValue;
-                highRiseValues.CIGasFlowValue = CIGasFlowValue;
+                highRiseValues.CIGasTypeValue = m_CIGasTypeValue;
+                highRiseValues.CIGasFlowValue = m_CIGasFlowValue;
                 highRiseValues.UseTuneEmissionCurrentValue = UseTuneEmissionCurrentValue;
                 highRiseValues.EmissionCurrentValue = EmissionCurrentValue;
                 highRiseValues.UseTuneElectronEnergyValue = UseTuneElectronEnergyValue;
@@ -318,8 +318,8 @@ namespace Brimerel.MethodEditor.HighRise
                 o.MSTransferLineTempValue = MSTransferLineTempValue;
                 o.IonSourceTempValue = IonSourceTempValue;
                 o.IonizationModeValue = IonizationModeValue;
-                o.CIGasTypeValue = CIGasTypeValue;
-                o.CIGasFlowValue = CIGasFlowValue;
+                o.CIGasTypeValue = m_CIGasTypeValue;
+                o.CIGasFlowValue = m_CIGasFlowValue;
                 o.UseTuneEmissionCurrentValue = UseTuneEmissionCurrentValue;
                 o.EmissionCurrentValue = EmissionCurrentValue;
                 o.UseTuneElectronEnergyValue = UseTuneElectronEnergyValue;

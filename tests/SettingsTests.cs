@@ -70,6 +70,10 @@ namespace HighRise.Tests
 			Assert.Null(Host.Set(fs, "Polarity", "Negative"));
 			Assert.Null(Set(host, "IonizationMode", "EI"));
 			Assert.Equal(Gas.None, host.Values.CIGasTypeValue);
+			var copy = new Host().Values;
+			host.Values.CopyTo(copy);
+			copy.IonizationModeValue = Mode.CI;
+			Assert.Equal(Gas.Ammonia, copy.CIGasTypeValue);
 			Assert.Equal(InstrumentPolarity.Positive, fs.Polarity);
 			Assert.Equal("Positive", Host.Text(fs, "PolarityPositive"));
 			Assert.DoesNotContain("Polarity", Host.Shown(fs.PropertyContent));
